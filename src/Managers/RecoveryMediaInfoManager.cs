@@ -1,0 +1,10 @@
+using System;
+using Mellaza.Units;
+
+namespace Mellaza.Managers
+{
+    class RecoveryMediaInfoManager
+    {
+        public static void GenerateInfoDat(RecoveryMediaRequirement requirement, string pathName) { throw new NotImplementedException(); }
+    }
+}
