@@ -392,7 +392,7 @@ namespace Mellaza
 
                 RecorderManager.SetDenyRedundancy(false);
                 int resultBurning = RecorderManager.BurnDisc(worker, driveLetter, disk_label, pairList, bootimage_net_pathname);
-                string.Format("  ExitCode = {0}", resultBurning);
+                LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("  ExitCode = {0}", resultBurning));
 
                 if (resultBurning != 0)
                 {
