@@ -420,6 +420,7 @@ namespace Mellaza
             if (_softwareReinstallPage.SoftwareCount == 0)
             {
                 string msg = TranslationManager.GetString(1223);
+                UpdateNews(msg);
             }
         }
 

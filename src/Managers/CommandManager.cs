@@ -146,6 +146,7 @@ namespace Mellaza.Managers
                 // ExitCode is read after child monitoring, but it belongs to the installer process
                 // that was started directly.
                 LogManager.LogMsg(LogManager.E_LEVEL.DEBUG, String.Format("    ExitCode: {0}", process.ExitCode));
+                retCode = process.ExitCode;
                 if (entry.ReturnCodeList != null)
                 {
                     LogManager.LogMsg(LogManager.E_LEVEL.DEBUG, String.Format("    Set ExitCode = 0"));
@@ -165,8 +166,8 @@ namespace Mellaza.Managers
                 }
                 else if (entry.PassCodeList!=null)
                 {
-                    // PassCodeList is consulted only when ReturnCodeList is null. The raw exit
-                    // code is returned only when both lists are null.
+                    // PassCodeList is consulted only when ReturnCodeList is null. An exit code
+                    // that the list given does not pass is returned as it is.
                     if (entry.PassCodeList.Contains(process.ExitCode))
                     {
                         LogManager.LogMsg(LogManager.E_LEVEL.DEBUG, String.Format("    Set ExitCode = 0"));
