@@ -45,6 +45,10 @@ namespace Mellaza.Configurations
 
     /// <summary>
     /// How the recovery partitions are found (their volume labels) and where their files lie.
+    /// The folders and the restore flag are path formats, {0} standing for the drive letter of
+    /// the partition that holds them: the image and factory update folders lie on the data
+    /// partition when there is one, else on the tool partition; the restore flag on the tool
+    /// partition.
     /// </summary>
     public class RecoveryPartitionConfiguration
     {
@@ -53,7 +57,7 @@ namespace Mellaza.Configurations
         public string ImageFolder { get; set; }
         public string BaseWimFileName { get; set; }
         public string FactoryUpdateFolder { get; set; }
-        public string RestoreFlagFileName { get; set; }
+        public string RestoreFlagPathName { get; set; }
     }
 
     public class SoftwareConfiguration

@@ -28,10 +28,10 @@ namespace Mellaza.Managers
         {
             ToolLabel = "RECOVERY",
             DataLabel = "RECOVERY_DATA",
-            ImageFolder = "Image",
+            ImageFolder = @"{0}:\Image",
             BaseWimFileName = "base.wim",
-            FactoryUpdateFolder = "FactoryUpdate",
-            RestoreFlagFileName = "Restore.flg",
+            FactoryUpdateFolder = @"{0}:\FactoryUpdate",
+            RestoreFlagPathName = @"{0}:\Restore.flg",
         };
 
         public static SoftwareConfiguration Software = new SoftwareConfiguration { SetupFolder = @"C:\SWSETUP" };

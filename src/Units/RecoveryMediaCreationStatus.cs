@@ -10,7 +10,7 @@ namespace Mellaza.Units
     /// Type 및 Class 이름이 변경 되는 경우 이 host는 더 이상 이 단계를 이 컴퓨터에서 복원 할 수 없도록 변경하지 말라.
     /// </summary>
     [Serializable]
-    public class RecoveryMediaCreationStatus
+    public class RecoveryMediaCreationStatus : ISerializable
     {
         /// <summary>
         /// The names of these properties are also the keys written by GetObjectData, and the

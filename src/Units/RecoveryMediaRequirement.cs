@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using Mellaza.Managers;
 
 namespace Mellaza.Units
 {
@@ -26,10 +28,42 @@ namespace Mellaza.Units
         public int MediaCount { get; private set; }
         public bool OnlyFactoryUpdateInLastPiece { get; private set; }
 
+        /// <summary>
+        /// Lays the set out the way Director.Worker_CreateRecoveryDisk burns it: the base image is
+        /// split into pieces of the type's capacity, with 500 MB held back on the first piece for
+        /// the other image files and Info.dat, and the factory update files go on the last piece;
+        /// when they don't fit in the room left there, one more piece holds only them. A USB flash
+        /// drive takes the whole set; a type with no capacity takes no piece.
+        /// </summary>
         public RecoveryMediaRequirement(MEDIA_TYPE mediaType)
         {
             MediaType = mediaType;
-            throw new NotImplementedException();
+
+            if (mediaType == MEDIA_TYPE.USB_FLASH_DRIVE)
+            {
+                MediaCount = 1;
+                return;
+            }
+
+            long capacityInByte = UnitConvert.MBToByte(ConfigManager.MediaInfo.GetMediaCapacity(mediaType));
+            if (capacityInByte == 0)
+            {
+                return;
+            }
+
+            long imageInByte = UnitConvert.MBToByte(500);
+            if (File.Exists(RecoveryPartitionManager.BaseWimPathName))
+            {
+                imageInByte += new FileInfo(RecoveryPartitionManager.BaseWimPathName).Length;
+            }
+            MediaCount = (int)Math.Ceiling(imageInByte * 1.0 / capacityInByte);
+
+            long roomInLastPiece = MediaCount * capacityInByte - imageInByte;
+            if (RecoveryPartitionManager.GetFactorySizeInByte() > roomInLastPiece)
+            {
+                MediaCount++;
+                OnlyFactoryUpdateInLastPiece = true;
+            }
         }
     }
 }
