@@ -868,14 +868,10 @@ namespace Mellaza
                             break;
                     }
 
-                    // With curType UNKNOWN, or a CD or USB type, isSupport stays false. The
-                    // mismatch prompt is then shown with an empty type name, and the method
-                    // returns before the drive-type checks below.
-                    if (isSupport)
-                    {
-                        return;
-                    }
-                    else
+                    // A disc that fits the set goes on to the drive-type checks below. With
+                    // curType UNKNOWN, or a CD or USB type, isSupport stays false: the mismatch
+                    // prompt is then shown with an empty type name, and the method returns.
+                    if (!isSupport)
                     {
                         String msg = TranslationManager.GetString(623).Replace("00", typeString);
                         // A plain MessageBox offers only OK, so OK is returned unless the box is
