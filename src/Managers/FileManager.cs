@@ -22,11 +22,7 @@ namespace Mellaza.Managers
 
             try
             {
-                long totalSize = 0;
-                foreach (FilePairing pair in pairList)
-                {
-                    totalSize += new FileInfo(pair.SourcePathName).Length;
-                }
+                long totalSize = GetSizeInByte(pairList);
 
                 long copiedSize = 0;
                 int lastPercentage = -1;
@@ -65,6 +61,19 @@ namespace Mellaza.Managers
 
             LogManager.LogMsg(LogManager.E_LEVEL.DEBUG, string.Format("  FileManager.Worker_CopyFiles - End"));
             return true;
+        }
+
+        /// <summary>
+        /// The byte sum of the pairs' sources.
+        /// </summary>
+        public static long GetSizeInByte(List<FilePairing> pairList)
+        {
+            long size = 0;
+            foreach (FilePairing pair in pairList)
+            {
+                size += new FileInfo(pair.SourcePathName).Length;
+            }
+            return size;
         }
     }
 }

@@ -120,12 +120,12 @@ namespace Mellaza.Managers
 
         public static long GetImageSizeInByte(bool isSplit)
         {
-            return GetSizeInByte(GetImageCopyList(isSplit));
+            return FileManager.GetSizeInByte(GetImageCopyList(isSplit));
         }
 
         public static long GetFactorySizeInByte()
         {
-            return GetSizeInByte(GetFactoryUpdateFileList(@"\"));
+            return FileManager.GetSizeInByte(GetFactoryUpdateFileList(@"\"));
         }
         #endregion
 
@@ -169,16 +169,6 @@ namespace Mellaza.Managers
             }
 
             return pairList;
-        }
-
-        private static long GetSizeInByte(List<FilePairing> pairList)
-        {
-            long size = 0;
-            foreach (FilePairing pair in pairList)
-            {
-                size += new FileInfo(pair.SourcePathName).Length;
-            }
-            return size;
         }
         #endregion
     }

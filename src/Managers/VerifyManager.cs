@@ -42,11 +42,7 @@ namespace Mellaza.Managers
 
             try
             {
-                long totalSize = 0;
-                foreach (FilePairing pair in pairList)
-                {
-                    totalSize += new FileInfo(pair.SourcePathName).Length;
-                }
+                long totalSize = FileManager.GetSizeInByte(pairList);
 
                 long verifiedSize = 0;
                 int lastPercentage = -1;
