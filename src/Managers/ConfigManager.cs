@@ -16,9 +16,9 @@ namespace Mellaza.Managers
         public static ToolConfiguration Bootsect = new ToolConfiguration(@"%SystemRoot%\System32\bootsect.exe", "/nt60 {0}: /force");
         public static ToolConfiguration MicrosoftSystemRestore = new ToolConfiguration(@"%SystemRoot%\System32\rstrui.exe", "");
         public static ToolConfiguration MicrosoftBackupAndRestore = new ToolConfiguration(@"%SystemRoot%\System32\control.exe", "/name Microsoft.BackupAndRestore");
-        public static ToolConfiguration HPSupportAssistant = new ToolConfiguration(@"%ProgramFiles%\Hewlett-Packard\HP Support Framework\HPSF.exe", "");
+        public static ToolConfiguration HPSupportAssistant = new ToolConfiguration(@"%ProgramFiles%\SupportAssistant\SupportAssistant.exe", "");
 
-        public static WebsiteConfiguration ContactHP = new WebsiteConfiguration { URL = "https://support.hp.com/" };
+        public static WebsiteConfiguration ContactHP = new WebsiteConfiguration { URL = "https://www.example.com/support" };
 
         public static DllConfiguration Dll = new DllConfiguration { FullPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BurnLibrary.dll") };
 

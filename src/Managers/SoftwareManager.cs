@@ -19,7 +19,8 @@ namespace Mellaza.Managers
     ///   IgnoreProcess=msiexec,svchost            (process names without ".exe")
     ///   ReturnCode=0:SUCCESS,3010:SUCCESS        (exit codes that mean success)
     ///   PassCode=0,3010                          (read by the installer only without ReturnCode)
-    /// A list key that is missing leaves its list null.
+    /// A missing IgnoreProcess key leaves its list empty; a missing ReturnCode or PassCode key leaves
+    /// its list null.
     /// </summary>
     class SoftwareManager
     {

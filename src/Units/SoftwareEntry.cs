@@ -16,7 +16,7 @@ namespace Mellaza.Units
         public string SilentInstallPara = "";
         public bool IsSilentInstallExeExisting = false;
         public bool MonitorChildProc = false;
-        public List<string> IgnorePNameList = null;
+        public List<string> IgnorePNameList = new List<string>();
         public List<string> ReturnCodeList = null;
         public List<int> PassCodeList = null;
     }
