@@ -38,6 +38,7 @@ namespace Mellaza
             if (sender == null) { return; }
             if (!(sender is BackgroundWorker)) { return; }
 
+            string mediaInfoFilePathName = "";
             try
             {
                 // Get arguments 
@@ -110,7 +111,6 @@ namespace Mellaza
                 List<FilePairing> pairList = new List<FilePairing>();
 
                 // Add InfoFile for Media Checking
-                string mediaInfoFilePathName = "";
                 // Info.dat is generated in a temp file first and then copied to the stick root
                 // with the image files, so it is verified along with them.
                 mediaInfoFilePathName = System.IO.Path.GetTempFileName();
@@ -182,6 +182,13 @@ namespace Mellaza
 
                 e.Result = false;
             }
+            finally
+            {
+                if (System.IO.File.Exists(mediaInfoFilePathName))
+                {
+                    System.IO.File.Delete(mediaInfoFilePathName);
+                }
+            }
 
             LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("Director.Worker_CreateRecoveryUSBDrive - End"));
         }
@@ -238,6 +245,7 @@ namespace Mellaza
             LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("  [IN] driveLetter = {0}", driveLetter));
 
             String splittedFilePathName = "";
+            string mediaInfoFilePathName = "";
 
             try
             {
@@ -261,8 +269,6 @@ namespace Mellaza
             List<FilePairing> pairList = null;
             try
             {
-                string mediaInfoFilePathName = "";
-
                 // Create Media Info File
                 if (nthPiece == 1)
                 {
@@ -354,7 +360,8 @@ namespace Mellaza
                 string callerFunc = string.Format("Director.Worker_CreateRecoveryDisk");
                 LogManager.LogException(callerFunc, ex);
 
-                #region Eject Disk
+                #region Unlock and Eject Disk
+                RecorderManager.UnlockRecorder(string.Format(@"{0}:\", driveLetter));
                 RecorderManager.EjectRecorder(driveLetter);
                 #endregion
 
@@ -363,11 +370,15 @@ namespace Mellaza
                 worker.ReportProgress(0, errProgress);
                 e.Result = E_REPORT.FAIL_SPLITING;
 
-                // Each failure path deletes the split temp file itself, because it returns before
-                // the cleanup at the end of the method.
+                // Each failure path deletes the split and Info.dat temp files itself, because it
+                // returns before the cleanup at the end of the method.
                 if (System.IO.File.Exists(splittedFilePathName))
                 {
                     System.IO.File.Delete(splittedFilePathName);
+                }
+                if (System.IO.File.Exists(mediaInfoFilePathName))
+                {
+                    System.IO.File.Delete(mediaInfoFilePathName);
                 }
 
                 return;
@@ -417,6 +428,10 @@ namespace Mellaza
                 {
                     System.IO.File.Delete(splittedFilePathName);
                 }
+                if (System.IO.File.Exists(mediaInfoFilePathName))
+                {
+                    System.IO.File.Delete(mediaInfoFilePathName);
+                }
 
                 return;
             }
@@ -461,9 +476,9 @@ namespace Mellaza
                 LogManager.LogException(callerFunc, ex);
 
                 #region Unlock and Eject Disk
-                // Only the verify failure path unlocks before ejecting, because the recorder was
-                // locked again just before verification.
-                RecorderManager.UnlockRecorder(driveLetter);
+                // The split and verify failure paths unlock before ejecting, because the recorder
+                // was locked at the start and again just before verification.
+                RecorderManager.UnlockRecorder(string.Format(@"{0}:\", driveLetter));
                 RecorderManager.EjectRecorder(driveLetter);
                 #endregion
 
@@ -475,6 +490,10 @@ namespace Mellaza
                 if (System.IO.File.Exists(splittedFilePathName))
                 {
                     System.IO.File.Delete(splittedFilePathName);
+                }
+                if (System.IO.File.Exists(mediaInfoFilePathName))
+                {
+                    System.IO.File.Delete(mediaInfoFilePathName);
                 }
 
                 return;
@@ -507,6 +526,10 @@ namespace Mellaza
                 if (System.IO.File.Exists(splittedFilePathName))
                 {
                     System.IO.File.Delete(splittedFilePathName);
+                }
+                if (System.IO.File.Exists(mediaInfoFilePathName))
+                {
+                    System.IO.File.Delete(mediaInfoFilePathName);
                 }
             }
             catch (Exception ex)
@@ -1007,6 +1030,7 @@ namespace Mellaza
 
             // Create can fail without throwing in every case, so the folder is checked again and
             // the report stops with a message when it is still missing.
+            dirInfo.Refresh();
             if (dirInfo.Exists == false)
             {
                 string str = string.Format("Unable to create folder \"{0}\"", dirName);
@@ -1407,8 +1431,8 @@ namespace Mellaza
         #region Private
         /// <summary>
         /// Deletes one partition with a diskpart script. The partition number is the queried partID
-        /// plus one, so the query and diskpart are assumed to count partitions one apart. The query
-        /// result is not checked.
+        /// plus one, so the query and diskpart are assumed to count partitions one apart. When the
+        /// query fails nothing is deleted.
         /// </summary>
         private static void RemovePartition(string drvLetter)
         {
@@ -1423,7 +1447,10 @@ namespace Mellaza
                 int diskID, partID;
                 long partSize;
                 bool isActive, hasExFAT;
-                DiskManager.GetPartitionInfo(drvLetter, out diskID, out partID, out partSize, out isActive, out hasExFAT);
+                if (!DiskManager.GetPartitionInfo(drvLetter, out diskID, out partID, out partSize, out isActive, out hasExFAT))
+                {
+                    return;
+                }
                 
                 if (hasExFAT)
                 {
@@ -1442,14 +1469,15 @@ namespace Mellaza
 
                 // create mission guide file
                 string missionGuideFileName = System.IO.Path.GetTempFileName();
-                StreamWriter tempWriter = new StreamWriter(File.Open(missionGuideFileName, FileMode.OpenOrCreate), Encoding.ASCII);
-                tempWriter.WriteLine(string.Format("sel disk {0}", diskID));
-                tempWriter.WriteLine(string.Format("sel part {0}", partID));
-                // override lets diskpart delete a protected partition, such as an OEM or recovery
-                // partition.
-                tempWriter.WriteLine(string.Format("del part override"));
-                tempWriter.WriteLine(string.Format(""));
-                tempWriter.Close();
+                using (StreamWriter tempWriter = new StreamWriter(File.Open(missionGuideFileName, FileMode.OpenOrCreate), Encoding.ASCII))
+                {
+                    tempWriter.WriteLine(string.Format("sel disk {0}", diskID));
+                    tempWriter.WriteLine(string.Format("sel part {0}", partID));
+                    // override lets diskpart delete a protected partition, such as an OEM or recovery
+                    // partition.
+                    tempWriter.WriteLine(string.Format("del part override"));
+                    tempWriter.WriteLine(string.Format(""));
+                }
 
                 // Configure start info
                 ProcessStartInfo cStartInfo = new ProcessStartInfo();
@@ -1476,7 +1504,7 @@ namespace Mellaza
                     int nExitCode = process.ExitCode;
                     process.Close();
                     LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("  Process close (ExitCode = {0})", nExitCode));
-                    
+                    File.Delete(missionGuideFileName);
                 }
                 else
                 {

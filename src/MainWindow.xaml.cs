@@ -570,9 +570,12 @@ namespace Mellaza
             {
                 Mellaza.Pages.RequestMediaPage requestMediaPage = this._CurrentPage as Mellaza.Pages.RequestMediaPage;
                 List<Object> mediaInfo = (List<object>)res[0];
-                // The page is resolved from _CurrentPage at completion time and must still be the
-                // RequestMediaPage; the as-cast yields null if the user has moved to another page.
-                this.Dispatcher.BeginInvoke(new EventHandler(requestMediaPage.MediaArriveEvent), new object[] { mediaInfo, null });
+                // The page is resolved from _CurrentPage at completion time; when the user has moved
+                // to another page the as-cast yields null and the media is not handed on.
+                if (requestMediaPage != null)
+                {
+                    this.Dispatcher.BeginInvoke(new EventHandler(requestMediaPage.MediaArriveEvent), new object[] { mediaInfo, null });
+                }
                 this._IsWaitingMedia = false;
             }
             else
@@ -654,7 +657,7 @@ namespace Mellaza
                                 // The setting's payload sits directly after the fixed
                                 // POWERBROADCAST_SETTING header, so its address is lParam plus the
                                 // size of that header.
-                                IntPtr pData = (IntPtr)((int)lParam + Marshal.SizeOf(ps));
+                                IntPtr pData = IntPtr.Add(lParam, Marshal.SizeOf(ps));
 
                                 // A monitor power payload is one 32-bit integer. Any other length
                                 // is not read as an on/off state.

@@ -116,11 +116,21 @@ namespace Mellaza.Managers
                                 Process[] procsByName = Process.GetProcessesByName(p.ProcessName);
                                 if (procsByName.Length > 0)
                                 {
-                                    // The counter instance is chosen by process name, not by PID,
-                                    // so for several processes sharing a name it reads one
-                                    // instance only.
-                                    PerformanceCounter performanceCounter = new PerformanceCounter("Process", "Creating Process Id", p.ProcessName);
+                                    // Processes sharing a name are the counter instances "name",
+                                    // "name#1" and so on; the one whose ID is this process's is read.
+                                    string instanceName = p.ProcessName;
+                                    for (int n = 1; n < procsByName.Length; n++)
+                                    {
+                                        using (PerformanceCounter idCounter = new PerformanceCounter("Process", "ID Process", instanceName))
+                                        {
+                                            if ((int)idCounter.RawValue == p.Id) break;
+                                        }
+                                        instanceName = String.Format("{0}#{1}", p.ProcessName, n);
+                                    }
+                                    PerformanceCounter performanceCounter = new PerformanceCounter("Process", "Creating Process Id", instanceName);
                                     int parentPid = (int)performanceCounter.RawValue;
+                                    performanceCounter.Dispose();
+                                    foreach (Process sameName in procsByName) sameName.Dispose();
                                     if (parentPid == pid)
                                     {
                                         KeepMonitor = true;
@@ -136,6 +146,7 @@ namespace Mellaza.Managers
                                 LogManager.LogException(CommentTag, e);
                             }
                         }
+                        foreach (Process p in currentProcesses) p.Dispose();
                     } while (KeepMonitor);
                 }
                 else
@@ -179,6 +190,7 @@ namespace Mellaza.Managers
                     retCode = process.ExitCode;
                 }
 
+                process.Dispose();
                 process = null;
                 startInfo = null;
             }

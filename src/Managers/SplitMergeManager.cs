@@ -27,7 +27,7 @@ namespace Mellaza.Managers
                 return false;
             }
 
-            BinaryReader br = new BinaryReader(File.Open(sourcePathName, FileMode.Open));
+            BinaryReader br = new BinaryReader(File.OpenRead(sourcePathName));
             long lengthSourceFile = br.BaseStream.Length;
             br.Close();
 
@@ -139,7 +139,7 @@ namespace Mellaza.Managers
 
             try
             {
-                br = new BinaryReader(File.Open(sourcePathName, FileMode.Open));
+                br = new BinaryReader(File.OpenRead(sourcePathName));
                 
                 // File Offset Seek
                 if (nthPiece == 1)
@@ -233,6 +233,7 @@ namespace Mellaza.Managers
                 return false;
 
             BinaryWriter bw = new BinaryWriter(File.Open(outputPathName, FileMode.CreateNew));
+            BinaryReader br = null;
             
             try
             {
@@ -240,7 +241,7 @@ namespace Mellaza.Managers
                 string sourcePathName = string.Format("{0}-{1}.bin", sourceBasePathName, number);
                 while (File.Exists(sourcePathName))
                 {
-                    BinaryReader br = new BinaryReader(File.Open(sourcePathName, FileMode.Open));                    
+                    br = new BinaryReader(File.OpenRead(sourcePathName));                    
                     while (br.BaseStream.Position < br.BaseStream.Length)
                     {
                         long restData = br.BaseStream.Length - br.BaseStream.Position;
@@ -268,6 +269,8 @@ namespace Mellaza.Managers
             }
             finally
             {
+                if (br != null)
+                    br.Close();
                 bw.Close();
             }
 

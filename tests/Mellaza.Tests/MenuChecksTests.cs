@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Reflection;
 using Mellaza.Managers;
 using Mellaza.Units;
 using Xunit;
@@ -82,6 +83,36 @@ namespace Mellaza.Tests
         {
             AssertResult(Run(Director.Worker_IsSystemRecoveryEnabled), false, TranslationManager.GetString(29));
             AssertResult(Run(Director.Worker_IsRemoveRPEnabled), false, TranslationManager.GetString(29));
+        }
+
+        [Fact]
+        public void RemovalRunsNoDiskpartScriptWhenThePartitionIsNotFound()
+        {
+            // A tool partition whose letter is gone: the query fails, so no disk and partition
+            // numbers are known. The diskpart stand-in writes down any script it is given.
+            FieldInfo letter = typeof(RecoveryPartitionManager).GetField("_toolDriveLetter", BindingFlags.NonPublic | BindingFlags.Static);
+            string diskpart = ConfigManager.Diskpart.ExePath;
+            string reagentc = ConfigManager.REAgentC.ExePath;
+            string script = _tool + ".sh";
+            string called = _tool + ".called";
+            File.WriteAllText(script, string.Format("#!/bin/sh\necho \"$@\" > {0}\n", called));
+            System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+            letter.SetValue(null, "Q");
+            ConfigManager.Diskpart.ExePath = script;
+            ConfigManager.REAgentC.ExePath = _missing;
+            try
+            {
+                Director.Worker_RemoveRecoveryPartition(null, new DoWorkEventArgs(null));
+            }
+            finally
+            {
+                letter.SetValue(null, "");
+                ConfigManager.Diskpart.ExePath = diskpart;
+                ConfigManager.REAgentC.ExePath = reagentc;
+                File.Delete(script);
+            }
+
+            Assert.False(File.Exists(called));
         }
     }
 }

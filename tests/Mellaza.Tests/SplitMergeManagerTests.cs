@@ -32,7 +32,11 @@ namespace Mellaza.Tests
             string dest = Path.Combine(_dir, "piece");
             BackgroundWorker worker = new BackgroundWorker();
 
-            Assert.True(SplitMergeManager.Worker_SplitFile(worker, source, dest, 1, 2));
+            // Another program has the image open for reading, as it may on a read-only disc.
+            using (File.OpenRead(source))
+            {
+                Assert.True(SplitMergeManager.Worker_SplitFile(worker, source, dest, 1, 2));
+            }
 
             string[] pieces = Directory.GetFiles(_dir, "piece-*.bin");
             Assert.Equal(4, pieces.Length);
@@ -45,7 +49,10 @@ namespace Mellaza.Tests
             Assert.Equal(UnitConvert.MBToByte(1) / 2, new FileInfo(dest + "-4.bin").Length);
 
             string merged = Path.Combine(_dir, "merged.wim");
-            Assert.True(SplitMergeManager.Worker_MergeFiles(worker, dest, merged));
+            using (File.OpenRead(dest + "-1.bin"))
+            {
+                Assert.True(SplitMergeManager.Worker_MergeFiles(worker, dest, merged));
+            }
             Assert.True(data.SequenceEqual(File.ReadAllBytes(merged)));
         }
 
