@@ -53,8 +53,8 @@ namespace Mellaza
                 int partCounts = 0;
                 long partSize = 0;
                 bool isActive = false;
-                bool hasExFAT = false;
-                if (!DiskManager.GetPartitionInfo(driveLetter, out diskID, out activePartID, out partSize, out isActive, out hasExFAT))
+                bool hasExtended = false;
+                if (!DiskManager.GetPartitionInfo(driveLetter, out diskID, out activePartID, out partSize, out isActive, out hasExtended))
                 {
                     ProgressInfo errProgress = new ProgressInfo(PROGRESS_STAGE.CREATE_ACTIVE_PARTITION);
                     errProgress.HasError = true;
@@ -598,8 +598,8 @@ namespace Mellaza
                         int diskID, partID;
                         long partSize;
                         bool partActive;
-                        bool hasExFAT;
-                        if (!DiskManager.GetPartitionInfo(driveLetter, out diskID, out partID, out partSize, out partActive, out hasExFAT))
+                        bool hasExtended;
+                        if (!DiskManager.GetPartitionInfo(driveLetter, out diskID, out partID, out partSize, out partActive, out hasExtended))
                         {
                             break;
                         }
@@ -744,8 +744,8 @@ namespace Mellaza
         #region Public
 
         /// <summary>
-        /// The argument list must hold the drive number as a uint and an isODD flag as a bool.
-        /// e.Result is drive letter, DriveType, DISC_TYPE, isODD and tray-empty flag, in that
+        /// The argument list must hold the drive-letter mask as a uint and the added flag as a bool.
+        /// e.Result is drive letter, DriveType, DISC_TYPE, the added flag and tray-empty flag, in that
         /// order.
         /// </summary>
         public static void Worker_DetectMedia(object sender, DoWorkEventArgs e)
@@ -757,13 +757,13 @@ namespace Mellaza
             try
             {
                 List<object> argList = (List<object>)e.Argument;
-                uint driveLetterNum = (uint)argList[0];
-                bool isODD = (bool)argList[1];
+                uint driveLetterMask = (uint)argList[0];
+                bool isAdded = (bool)argList[1];
 
                 String driveLetter;
                 System.IO.DriveType drvType;
                 BurnLibrary.Info.DISC_TYPE discType;
-                DiskManager.GetDeviceInfo(driveLetterNum, isODD, out driveLetter, out drvType, out discType);
+                DiskManager.GetDeviceInfo(driveLetterMask, isAdded, out driveLetter, out drvType, out discType);
 
                 int resultRecorderAvailable = 0;
                 bool isTray_empty = false;
@@ -788,7 +788,7 @@ namespace Mellaza
                 objectList.Add(driveLetter);
                 objectList.Add(drvType);
                 objectList.Add(discType);
-                objectList.Add(isODD);
+                objectList.Add(isAdded);
                 objectList.Add(isTray_empty);
                 e.Result = objectList;
             }
@@ -1140,10 +1140,10 @@ namespace Mellaza
         {
             int diskID, partID;
             long partSize;
-            bool isActive, hasExFAT;
+            bool isActive, hasExtended;
             // The return value is ignored; when the query fails isActive stays false and the C:
             // check passes.
-            DiskManager.GetPartitionInfo("C:\\", out diskID, out partID, out partSize, out isActive, out hasExFAT);
+            DiskManager.GetPartitionInfo("C:\\", out diskID, out partID, out partSize, out isActive, out hasExtended);
 
             TestResultInfo myTestResult = new TestResultInfo();
             if (RecoveryPartitionManager.Exists == false)
@@ -1320,8 +1320,8 @@ namespace Mellaza
                 {
                     int diskID, partID;
                     long partSize;
-                    bool isActive, hasExFAT;
-                    if (!DiskManager.GetPartitionInfo(string.Format(@"{0}:\", RecoveryPartitionManager.ToolDriveLetter), out diskID, out partID, out partSize, out isActive, out hasExFAT))
+                    bool isActive, hasExtended;
+                    if (!DiskManager.GetPartitionInfo(string.Format(@"{0}:\", RecoveryPartitionManager.ToolDriveLetter), out diskID, out partID, out partSize, out isActive, out hasExtended))
                     {
                         myTestResult.IsPassed = false;
                     }
@@ -1335,7 +1335,7 @@ namespace Mellaza
 
                     if (RecoveryPartitionManager.Has2ndRecoveryPartition)
                     {
-                        if (!DiskManager.GetPartitionInfo(string.Format(@"{0}:\", RecoveryPartitionManager.DataDriveLetter), out diskID, out partID, out partSize, out isActive, out hasExFAT))
+                        if (!DiskManager.GetPartitionInfo(string.Format(@"{0}:\", RecoveryPartitionManager.DataDriveLetter), out diskID, out partID, out partSize, out isActive, out hasExtended))
                         {
                             myTestResult.IsPassed = false;
                         }
@@ -1446,13 +1446,13 @@ namespace Mellaza
                 // get rp partition info
                 int diskID, partID;
                 long partSize;
-                bool isActive, hasExFAT;
-                if (!DiskManager.GetPartitionInfo(drvLetter, out diskID, out partID, out partSize, out isActive, out hasExFAT))
+                bool isActive, hasExtended;
+                if (!DiskManager.GetPartitionInfo(drvLetter, out diskID, out partID, out partSize, out isActive, out hasExtended))
                 {
                     return;
                 }
                 
-                if (hasExFAT)
+                if (hasExtended)
                 {
                     LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("  Has extended partition"));
                 }

@@ -280,11 +280,11 @@ namespace Mellaza
             {
                 // This worker reports power status through progress events for as long as it runs,
                 // and drives the battery block.
-                BackgroundWorker pwroker = new BackgroundWorker();
-                pwroker.DoWork += PowerManager.Worker_GetPowerStatus;
-                pwroker.ProgressChanged += powerWorker_ProgressChanged;
-                pwroker.WorkerReportsProgress = true;
-                pwroker.RunWorkerAsync();
+                BackgroundWorker powerWorker = new BackgroundWorker();
+                powerWorker.DoWork += PowerManager.Worker_GetPowerStatus;
+                powerWorker.ProgressChanged += powerWorker_ProgressChanged;
+                powerWorker.WorkerReportsProgress = true;
+                powerWorker.RunWorkerAsync();
 
                 this.Title = TranslationManager.GetString(117);
                 this._HeaderText.Text = TranslationManager.GetString(0);
@@ -801,9 +801,9 @@ namespace Mellaza
             DriveType deviceType = (DriveType)res[1];
             DISC_TYPE mediaType = (DISC_TYPE)res[2];
 
-            bool isEidt = (bool)res[3];
+            bool isAdded = (bool)res[3];
             bool hasAMsg = (bool)res[4];
-            if (isEidt)
+            if (isAdded)
             {
                 RecoveryMediaCreationStatus ucrdstatus = RecoveryMediaCreationStatusManager.GetStatus();
                 if (ucrdstatus != null)
@@ -897,11 +897,11 @@ namespace Mellaza
                         int diskNumber;
                         int partitionNumber;
                         long partitionSize;
-                        bool isFixable;
-                        bool isomUSB;
+                        bool isActive;
+                        bool hasExtended;
                         DiskManager.GetPartitionInfo(string.Format(@"{0}:\", mediaDrive),
                                                       out diskNumber, out partitionNumber, out partitionSize,
-                                                      out isFixable, out isomUSB);
+                                                      out isActive, out hasExtended);
 
                         long diskSize;
                         DiskManager.GetDiskInfo(diskNumber, out diskSize);
@@ -984,7 +984,7 @@ namespace Mellaza
             if (this._CurrentPage is RequestMediaPage)
             {
                 RequestMediaPage requestMediaPage = this._CurrentPage as RequestMediaPage;
-                if (isEidt)// device plug-in
+                if (isAdded)// device plug-in
                 {
                     switch (deviceType)
                     {
@@ -1047,7 +1047,7 @@ namespace Mellaza
             else if (this._CurrentPage is CreatingRecoveryMediaPage)
             {
                 CreatingRecoveryMediaPage creatingRecoveryMediaPage = this._CurrentPage as CreatingRecoveryMediaPage;
-                if (isEidt)// device plug-in
+                if (isAdded)// device plug-in
                 {
                     // While creation is running, only optical insertions are passed on, so the
                     // page can receive the next disc of a multi-disc set.

@@ -265,7 +265,7 @@ namespace Mellaza.Managers
         /// the type of a blank writable disc in it (UNKNOW for any other disc or none); a removable
         /// drive gets DEVICE_DEFAULT.
         /// </summary>
-        public static void GetDeviceInfo(uint mask, bool flag, out string driveLetter, out DriveType driveType, out DISC_TYPE discType)
+        public static void GetDeviceInfo(uint mask, bool isAdded, out string driveLetter, out DriveType driveType, out DISC_TYPE discType)
         {
             driveLetter = "";
             driveType = DriveType.Unknown;
