@@ -75,7 +75,7 @@ namespace Mellaza
                 // Delete all partitions
                 for (int i = 0; i < partCounts; i++)
                 {
-                    DiskManager.DeteUSBPart(diskID);
+                    DiskManager.DeleteUSBPart(diskID);
                 }
 
                 // Worker: Create Active Partition
@@ -1191,7 +1191,7 @@ namespace Mellaza
         public static void Worker_IsComputerCheckupEnabled(object sender, DoWorkEventArgs e)
         {
             TestResultInfo myTestResult = new TestResultInfo();
-            if (MachineManager.IsHPSuportAssistanceExisting == false)
+            if (MachineManager.IsHPSupportAssistanceExisting == false)
             {
                 myTestResult.IsPassed = false;
                 myTestResult.Reason = TranslationManager.GetString(32);
@@ -1203,9 +1203,9 @@ namespace Mellaza
         #endregion
         #region Is IXVEVO Get Assist Enabled
         #region Public
-        public static void Worker_IsGetAssistanceEnbaled(object sender, DoWorkEventArgs e)
+        public static void Worker_IsGetAssistanceEnabled(object sender, DoWorkEventArgs e)
         {
-            if (MachineManager.IsHPSuportAssistanceExisting == false)
+            if (MachineManager.IsHPSupportAssistanceExisting == false)
             {
                 e.Result = false;
             }
@@ -1220,7 +1220,7 @@ namespace Mellaza
         #region Public
         public static void Worker_IsGetAssistanceShowing(object sender, DoWorkEventArgs e)
         {
-            if (MachineManager.IsHPSuportAssistanceExisting == false)
+            if (MachineManager.IsHPSupportAssistanceExisting == false)
             {
                 e.Result = false;
             }
@@ -1247,7 +1247,7 @@ namespace Mellaza
         /// </summary>
         public static void Worker_IsContactInfoShowing(object sender, DoWorkEventArgs e)
         {
-            if (MachineManager.IsHPSuportAssistanceExisting == true)
+            if (MachineManager.IsHPSupportAssistanceExisting == true)
             {
                 e.Result = false;
             }

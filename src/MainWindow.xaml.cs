@@ -527,7 +527,7 @@ namespace Mellaza
             char mediaODD = DiskManager.GetExistMediaODD();
             if (mediaODD != ' ')
             {
-                uint diskMask = DiskManager.ConvertToUniMask(mediaODD);
+                uint diskMask = DiskManager.ConvertToUnitMask(mediaODD);
                 bool isAdded = true;
 
                 List<object> argList = new List<object>();
@@ -1095,7 +1095,7 @@ namespace Mellaza
 
             Pages.RemoveRPPage page = new Pages.RemoveRPPage(isComplete);
             page._ContinueEvent = new EventHandler(RemovingRP);
-            page._CreateRecvoeryMediaEvent = new EventHandler(RunRecoveryDiscCreation);
+            page._CreateRecoveryMediaEvent = new EventHandler(RunRecoveryDiscCreation);
             page._HomeButtonEvent = new EventHandler(ShowMainPage);
             this.UpdatePage(page);
         }

@@ -134,9 +134,9 @@ namespace Mellaza.Managers
         /// <summary>
         /// Deletes the first partition of the disk; the caller runs it once per partition.
         /// </summary>
-        public static bool DeteUSBPart(int diskNumber)
+        public static bool DeleteUSBPart(int diskNumber)
         {
-            LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("  DiskManager.DeteUSBPart({0})", diskNumber));
+            LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("  DiskManager.DeleteUSBPart({0})", diskNumber));
 
             return RunDiskpart(
                 string.Format("sel disk {0}", diskNumber),
@@ -240,7 +240,7 @@ namespace Mellaza.Managers
         /// <summary>
         /// The unit mask of a drive letter: bit 0 for A, bit 4 for E.
         /// </summary>
-        public static uint ConvertToUniMask(char letter)
+        public static uint ConvertToUnitMask(char letter)
         {
             return 1u << (letter - 'A');
         }

@@ -105,7 +105,7 @@ namespace Mellaza.Managers
             }
         }
 
-        public static bool IsHPSuportAssistanceExisting
+        public static bool IsHPSupportAssistanceExisting
         {
             get { return File.Exists(ConfigManager.HPSupportAssistant.ExePath); }
         }

@@ -43,7 +43,7 @@ namespace Mellaza.Pages
             EnableByCheck(new DoWorkEventHandler(Director.Worker_IsCreateRecoveryMediaEnabled), _CreateRecoveryMedia, _CreateRecoveryMediaReason);
             EnableByCheck(new DoWorkEventHandler(Director.Worker_IsRemoveRPEnabled), _RemoveRP, _RemoveRPReason);
             EnableByCheck(new DoWorkEventHandler(Director.Worker_IsComputerCheckupEnabled), _ComputerCheckup, _ComputerCheckupReason);
-            EnableByCheck(new DoWorkEventHandler(Director.Worker_IsGetAssistanceEnbaled), _GetAssistance, _GetAssistanceReason);
+            EnableByCheck(new DoWorkEventHandler(Director.Worker_IsGetAssistanceEnabled), _GetAssistance, _GetAssistanceReason);
             EnableByCheck(new DoWorkEventHandler(Director.Worker_IsContactInfoEnabled), _Contact, _ContactReason);
 
             ShowByCheck(new DoWorkEventHandler(Director.Worker_IsGetAssistanceShowing), _GetAssistance);

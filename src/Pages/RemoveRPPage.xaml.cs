@@ -11,7 +11,7 @@ namespace Mellaza.Pages
         /// Set by the host. While a field is null, its button does nothing.
         /// </summary>
         public EventHandler _ContinueEvent = null;
-        public EventHandler _CreateRecvoeryMediaEvent = null;
+        public EventHandler _CreateRecoveryMediaEvent = null;
         public EventHandler _HomeButtonEvent = null;
 
         /// <summary>
@@ -49,9 +49,9 @@ namespace Mellaza.Pages
 
         private void _CreateRecoveryMedia_Click(object sender, RoutedEventArgs e)
         {
-            if (_CreateRecvoeryMediaEvent != null)
+            if (_CreateRecoveryMediaEvent != null)
             {
-                this.Dispatcher.BeginInvoke(_CreateRecvoeryMediaEvent, new object[2]);
+                this.Dispatcher.BeginInvoke(_CreateRecoveryMediaEvent, new object[2]);
             }
         }
 

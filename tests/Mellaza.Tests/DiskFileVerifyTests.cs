@@ -115,9 +115,9 @@ namespace Mellaza.Tests
         [Fact]
         public void UnitMaskOfALetterAndOfAVolumeArrivalMessage()
         {
-            Assert.Equal(0x1u, DiskManager.ConvertToUniMask('A'));
-            Assert.Equal(0x10u, DiskManager.ConvertToUniMask('E'));
-            Assert.Equal(0x2000000u, DiskManager.ConvertToUniMask('Z'));
+            Assert.Equal(0x1u, DiskManager.ConvertToUnitMask('A'));
+            Assert.Equal(0x10u, DiskManager.ConvertToUnitMask('E'));
+            Assert.Equal(0x2000000u, DiskManager.ConvertToUnitMask('Z'));
 
             // DEV_BROADCAST_VOLUME: dbch_size, dbch_devicetype, dbch_reserved, dbcv_unitmask, dbcv_flags.
             IntPtr message = Marshal.AllocHGlobal(20);

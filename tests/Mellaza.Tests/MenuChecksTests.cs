@@ -57,13 +57,13 @@ namespace Mellaza.Tests
         {
             ConfigManager.HPSupportAssistant.ExePath = _tool;
             AssertResult(Run(Director.Worker_IsComputerCheckupEnabled), true, "");
-            Assert.Equal(true, Run(Director.Worker_IsGetAssistanceEnbaled));
+            Assert.Equal(true, Run(Director.Worker_IsGetAssistanceEnabled));
             Assert.Equal(true, Run(Director.Worker_IsGetAssistanceShowing));
             Assert.Equal(false, Run(Director.Worker_IsContactInfoShowing));
 
             ConfigManager.HPSupportAssistant.ExePath = _missing;
             AssertResult(Run(Director.Worker_IsComputerCheckupEnabled), false, TranslationManager.GetString(32));
-            Assert.Equal(false, Run(Director.Worker_IsGetAssistanceEnbaled));
+            Assert.Equal(false, Run(Director.Worker_IsGetAssistanceEnabled));
             Assert.Equal(false, Run(Director.Worker_IsGetAssistanceShowing));
             Assert.Equal(true, Run(Director.Worker_IsContactInfoShowing));
         }
