@@ -632,7 +632,7 @@ namespace Mellaza
                             objectList.Add(driveLetter);
                             objectList.Add(driveInfo.DriveType);
                             objectList.Add(DISC_TYPE.DEVICE_DEFAULT);
-                            argList.Add((List<object>)objectList);
+                            argList.Add(objectList);
                             LogManager.LogMsg(LogManager.E_LEVEL.NORMAL, string.Format("  match flash drive is found"));
                         }
 
@@ -660,7 +660,7 @@ namespace Mellaza
                                 objectList.Add(driveLetter);
                                 objectList.Add(driveInfo.DriveType);
                                 objectList.Add(discInfoTemp.Type);
-                                argList.Add((List<object>)objectList);
+                                argList.Add(objectList);
                                 break;
                             case DISC_TYPE.DVD_PLUS_R_DL:
                             case DISC_TYPE.DVD_MINUS_R_DL:
@@ -669,7 +669,7 @@ namespace Mellaza
                                 objectDlList.Add(driveLetter);
                                 objectDlList.Add(driveInfo.DriveType);
                                 objectDlList.Add(discInfoTemp.Type);
-                                argList.Add((List<object>)objectDlList);
+                                argList.Add(objectDlList);
                                 break;
                             default:
                                 break;

@@ -445,8 +445,7 @@ namespace Mellaza
                 return;
             }
 
-            MachineManager.RECOVERY_MEDIA_CREATION_STATUS creationStatus = MachineManager.RECOVERY_MEDIA_CREATION_STATUS.UNKNOWN;
-            creationStatus = MachineManager.HasRecoveryMediaCreated;
+            MachineManager.RECOVERY_MEDIA_CREATION_STATUS creationStatus = MachineManager.HasRecoveryMediaCreated;
             switch (creationStatus)
             {
                 case MachineManager.RECOVERY_MEDIA_CREATION_STATUS.NONE:

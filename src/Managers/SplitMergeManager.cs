@@ -186,7 +186,7 @@ namespace Mellaza.Managers
                             {
                                 ProgressInfo p = new ProgressInfo(PROGRESS_STAGE.SPLIT_FILE);
                                 p.Percentage = (int)(percentage * 100.0);
-                                worker.ReportProgress((int)p.Percentage, p);
+                                worker.ReportProgress(p.Percentage, p);
                             }
                         }
 
