@@ -544,7 +544,7 @@ namespace Mellaza
             {
                 int resultEject = RecorderManager.EjectRecorder(driveLetter);
 
-                // 驅動器需要緩衝時間
+                // The drive needs time to settle after the eject.
                 System.Threading.Thread.Sleep(2000);
 
                 if (resultEject != 0)

@@ -38,7 +38,7 @@ namespace Mellaza.Managers
                 long offsetSizeByte = UnitConvert.MBToByte(offsetSize);
                 long pieceSizeByte = UnitConvert.MBToByte(pieceSize);
 
-                // 전체 파일 조각 개수
+                // Total number of pieces
                 nTotalPiece = (int)Math.Ceiling((lengthSourceFile + offsetSizeByte) / (double)pieceSizeByte);
 
                 for (int i = 0; i < nTotalPiece; i++)

@@ -6,8 +6,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 namespace Mellaza.Units
 {
     /// <summary>
-    /// serialize되어 text로 보존된다.
-    /// Type 및 Class 이름이 변경 되는 경우 이 host는 더 이상 이 단계를 이 컴퓨터에서 복원 할 수 없도록 변경하지 말라.
+    /// Serialized and kept as text.
+    /// Don't rename the type or the class: a status saved on this computer could then no longer be restored.
     /// </summary>
     [Serializable]
     public class RecoveryMediaCreationStatus : ISerializable
